@@ -74,7 +74,7 @@ namespace ValleTor.PCGauger.Source.Communication
                 {
                     // Forced, because the connection state may still be Disconnected while
                     // searching.
-                    response = Send(OpCodes.BL_READ_VERSION, null, true);
+                    response = Send(OpCodes.BL_GET_SW_VER_CMD, null, true);
                     var version = response == null ? string.Empty : response.ToString();
                     if (version.Contains("\0"))
                         version = version.Replace("\0", " ");
@@ -92,7 +92,7 @@ namespace ValleTor.PCGauger.Source.Communication
                 PortName = port;
                 if ((GaugerTools.CheckPortExists(PortName) ? GaugerConnectionState.Connected : GaugerConnectionState.Disconnected) == GaugerConnectionState.Connected)
                 {
-                    response = Send(OpCodes.BL_READ_VERSION, null, true);
+                    response = Send(OpCodes.BL_GET_SW_VER_CMD, null, true);
                     GaugerTools.FWVersion = response == null ? string.Empty : response.ToString();
                 }
                 if (GaugerTools.FWVersion != string.Empty)
@@ -381,6 +381,9 @@ namespace ValleTor.PCGauger.Source.Communication
 
             while (DateTime.Now < span)
             {
+                // Mono's SerialPort never raises DataReceived on Linux, so waiting bytes are read here.
+                if (Environment.OSVersion.Platform == PlatformID.Unix && port.IsOpen && port.BytesToRead > 0)
+                    port_DataReceived(port, null);
                 if (lastResponse != null && lastResponse.IsResponse(opCode))
                 {
                     GaugerResponse response = lastResponse;

@@ -123,7 +123,7 @@ namespace ValleTor.PCGauger.Source.Communication
 
         public override string ToString()
         {
-            // The payload is read as ASCII. For BL_READ_VERSION this is the firmware version text.
+            // The payload is read as ASCII. For BL_GET_SW_VER_CMD this is the firmware version text.
             return new string(Encoding.ASCII.GetChars(data));
         }
 

@@ -1,4 +1,5 @@
 using System;
+using ValleTor.PCGauger.Source.Communication;
 using ValleTor.PCGauger.Source.Enums;
 
 namespace ValleTor.PCGauger.Source.GaugerEventArgs
@@ -35,5 +36,20 @@ namespace ValleTor.PCGauger.Source.GaugerEventArgs
 		}
 
 		public GaugerConnectionState NewStatus { get { return newStatus; } }
+	}
+
+	/// <summary>
+	/// Carries a parsed reply of the gauge, fixed at construction.
+	/// </summary>
+	public class MessageResponseEventArgs : EventArgs
+	{
+		private GaugerResponse response;
+
+		public MessageResponseEventArgs(GaugerResponse response)
+		{
+			this.response = response;
+		}
+
+		public GaugerResponse Response { get { return response; } }
 	}
 }

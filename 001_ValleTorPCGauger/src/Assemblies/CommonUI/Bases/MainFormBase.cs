@@ -31,7 +31,7 @@ namespace ValleTor.PCGauger.Assemblies.CommonUI.Bases
             // when the form is built.
             if (DesignMode)
             {
-                toolStripStatusDot.Image = Source.Tools.CommonUITools.GreenDot;
+                toolStripStatusDot.Image = Source.GUI.Properties.Resources.GreenDot;
                 toolStripConnectionStatus.Text = "Connected";
                 toolStripSoftwareVersion.Text = "S/W Ver: XX-XX-XX";
             }
@@ -70,13 +70,13 @@ namespace ValleTor.PCGauger.Assemblies.CommonUI.Bases
                 {
                     // States outside the three handled leave the status strip unchanged.
                     case GaugerConnectionState.Disconnected:
-                        toolStripStatusDot.Image = CommonUITools.RedDot;
+                        toolStripStatusDot.Image = Source.GUI.Properties.Resources.RedDot;
                         toolStripConnectionStatus.Text = "Disconnected";
                         toolStripSoftwareVersion.Text = string.Empty;
                         break;
 
                     case GaugerConnectionState.BootLoader:
-                        toolStripStatusDot.Image = CommonUITools.YellowDot;
+                        toolStripStatusDot.Image = Source.GUI.Properties.Resources.YellowDot;
                         toolStripConnectionStatus.Text = "Connected BL";
                         // An empty version keeps the last text shown; only Disconnected clears it.
                         if (e.FWVersion != string.Empty)
@@ -86,7 +86,7 @@ namespace ValleTor.PCGauger.Assemblies.CommonUI.Bases
                         break;
 
                     case GaugerConnectionState.Connected:
-                        toolStripStatusDot.Image = CommonUITools.GreenDot;
+                        toolStripStatusDot.Image = Source.GUI.Properties.Resources.GreenDot;
                         toolStripConnectionStatus.Text = "Connected";
                         if (e.FWVersion != string.Empty)
                         {
