@@ -11,7 +11,8 @@ In the bootloader: 0x0001 answers "BL " and the version, 0x0302 erases the flash
 the payload's bytes after its UInt32 address into the flash, 0x0003 switches to the application.
 In the application: 0x0001 answers the version, 0x0500 jumps to the bootloader. Anything else,
 and a frame with a bad CRC, is answered with a NACK frame (0x8888). The flash image is written
-to FLASH_IMAGE after each change. The link is removed when the stand-in ends.
+to FLASH_IMAGE after each change. The link is removed when the stand-in ends. With --split,
+each answer is written in two pieces 50 ms apart, as a serial line can deliver it.
 """
 import argparse
 import os
@@ -19,6 +20,7 @@ import pty
 import signal
 import struct
 import sys
+import time
 import tty
 
 SYNC = b"\xa5\xa5"
@@ -107,6 +109,7 @@ def main():
     parser.add_argument("--link", default="/dev/ttyUSB0", help="path of the serial port")
     parser.add_argument("--version", default="01-02-03", help="firmware version text")
     parser.add_argument("--bootloader", action="store_true", help="start in the bootloader")
+    parser.add_argument("--split", action="store_true", help="write each answer in two pieces")
     args = parser.parse_args()
 
     master, slave = pty.openpty()
@@ -124,6 +127,10 @@ def main():
         while True:
             buffer += os.read(master, 4096)
             replies = gauge.receive(buffer)
+            if replies and args.split:
+                os.write(master, replies[:len(replies) // 2])
+                time.sleep(0.05)
+                replies = replies[len(replies) // 2:]
             if replies:
                 os.write(master, replies)
     except KeyboardInterrupt:

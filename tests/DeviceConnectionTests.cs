@@ -13,11 +13,13 @@ namespace ValleTor.PCGauger.Tests
     public class DeviceConnectionTests
     {
         [Theory]
-        [InlineData(false, GaugerConnectionState.Connected, "01-02-03")]
-        [InlineData(true, GaugerConnectionState.BootLoader, "BL 01-02-03")]
-        public void PingFindsTheGaugeAndReadsItsVersion(bool bootloader, GaugerConnectionState state, string version)
+        [InlineData("", GaugerConnectionState.Connected, "01-02-03")]
+        [InlineData("--bootloader", GaugerConnectionState.BootLoader, "BL 01-02-03")]
+        // A reply that arrives in two pieces, as a serial line can deliver it.
+        [InlineData("--split", GaugerConnectionState.Connected, "01-02-03")]
+        public void PingFindsTheGaugeAndReadsItsVersion(string options, GaugerConnectionState state, string version)
         {
-            using (new GaugeStandIn(bootloader))
+            using (new GaugeStandIn(options))
             {
                 PingResultEventArgs result = GaugeStandIn.Ping();
 
@@ -93,6 +95,24 @@ namespace ValleTor.PCGauger.Tests
 
             data.AddRange(second.Skip(5));
             Assert.Equal(OpCodes.BL_ERASE_FLASH_RES, GaugerResponse.BuildResponse(data).OpCode);
+            Assert.Empty(data);
+        }
+
+        [Fact]
+        public void BuildResponseWaitsOnASyncAtTheEndAndSkipsAFrameWhoseCountIsBelowTheHeader()
+        {
+            byte[] frame = Frame(OpCodes.BL_PROGRAM_RES, "x");
+            var data = new List<byte> { 0, 0, 0, 0, 0, 0, 0xa5, 0xa5 };
+            Assert.Null(GaugerResponse.BuildResponse(data));
+            Assert.Equal(2, data.Count);
+            data.AddRange(frame.Skip(2));
+            Assert.Equal(OpCodes.BL_PROGRAM_RES, GaugerResponse.BuildResponse(data).OpCode);
+
+            byte[] corrupt = Frame(OpCodes.BL_ERASE_FLASH_RES, "");
+            corrupt[4] = 0;
+            data.AddRange(corrupt);
+            data.AddRange(frame);
+            Assert.Equal(OpCodes.BL_PROGRAM_RES, GaugerResponse.BuildResponse(data).OpCode);
             Assert.Empty(data);
         }
 

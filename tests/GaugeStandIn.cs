@@ -19,7 +19,7 @@ namespace ValleTor.PCGauger.Tests
         public const string Link = "/dev/ttyUSB0";
         private readonly Process process;
 
-        public GaugeStandIn(bool bootloader = false)
+        public GaugeStandIn(string options = "")
         {
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!Directory.Exists(Path.Combine(root, "stubs")))
@@ -27,7 +27,7 @@ namespace ValleTor.PCGauger.Tests
 
             FlashImage = Path.GetTempFileName();
             process = Process.Start(new ProcessStartInfo("python3",
-                Path.Combine(root, "stubs", "gauger_device.py") + " " + FlashImage + (bootloader ? " --bootloader" : ""))
+                Path.Combine(root, "stubs", "gauger_device.py") + " " + FlashImage + " " + options)
             { UseShellExecute = false });
             for (int wait = 0; wait < 100 && !File.Exists(Link); wait++)
                 Thread.Sleep(50);

@@ -38,6 +38,10 @@ namespace ValleTor.PCGauger.Source.Communication
         private static byte[] inputData = new byte[0];
         private static byte[] outputData = new byte[0];
         private static GaugerResponse lastResponse;
+        /// <summary>
+        /// Received bytes that make no whole frame yet; the rest of the frame is appended to them.
+        /// </summary>
+        private static readonly List<byte> receivedData = new List<byte>();
 
         //exceptions of this class are thrown 
         // in the PortOpenThread and PortDisposeAndOpenThread methods,
@@ -123,6 +127,8 @@ namespace ValleTor.PCGauger.Source.Communication
         /// </summary>
         public static void PortOpenThread()
         {
+            // An entry left by a timed-out thread whose id this thread now reuses is stale.
+            lock (portOpenExceptions) portOpenExceptions.Remove(Thread.CurrentThread.ManagedThreadId);
             try
             {
                 port.Close();
@@ -130,12 +136,13 @@ namespace ValleTor.PCGauger.Source.Communication
             }
             catch (Exception ex)
             {
-                portOpenExceptions[Thread.CurrentThread.ManagedThreadId] =
-                    ex;
+                lock (portOpenExceptions)
+                    portOpenExceptions[Thread.CurrentThread.ManagedThreadId] = ex;
             }
         }
         private static void PortDisposeAndOpenThread()
         {
+            lock (portOpenExceptions) portOpenExceptions.Remove(Thread.CurrentThread.ManagedThreadId);
             try
             {
                 port.Dispose();
@@ -144,8 +151,8 @@ namespace ValleTor.PCGauger.Source.Communication
             }
             catch (Exception ex)
             {
-                portOpenExceptions[Thread.CurrentThread.ManagedThreadId] =
-                    ex;
+                lock (portOpenExceptions)
+                    portOpenExceptions[Thread.CurrentThread.ManagedThreadId] = ex;
             }
         }
         /// <summary>
@@ -179,16 +186,17 @@ namespace ValleTor.PCGauger.Source.Communication
             //check if exceptions for thread with id 'ThreadId' exists,
             //if yes throw it, we maybe catch it in the try/catch
             //where the OpenPort() call was
-            if (portOpenExceptions.ContainsKey(openPortThread.ManagedThreadId))
-            {
-                //get the exception
-                Exception exception =
-                    portOpenExceptions[openPortThread.ManagedThreadId];
-                //remove exception from dictionary
-                portOpenExceptions.Remove(openPortThread.ManagedThreadId);
+            lock (portOpenExceptions)
+                if (portOpenExceptions.ContainsKey(openPortThread.ManagedThreadId))
+                {
+                    //get the exception
+                    Exception exception =
+                        portOpenExceptions[openPortThread.ManagedThreadId];
+                    //remove exception from dictionary
+                    portOpenExceptions.Remove(openPortThread.ManagedThreadId);
 
-                throw exception;
-            }
+                    throw exception;
+                }
         }
         #endregion
         #region Properties
@@ -322,6 +330,8 @@ namespace ValleTor.PCGauger.Source.Communication
             GaugerTools.PausePing();
 
             byte[] message = BuildOutputData(opCode, data);
+            // A reply to an earlier send is no answer to this one.
+            lastResponse = null;
 
             try
             {
@@ -332,10 +342,11 @@ namespace ValleTor.PCGauger.Source.Communication
                 return;
             }
 
-            // Stale bytes in the driver buffers are dropped, so only data arriving after this
-            // write is read.
+            // Stale bytes in the driver buffers and in receivedData are dropped, so only data
+            // arriving after this write is read.
             port.DiscardInBuffer();
             port.DiscardOutBuffer();
+            receivedData.Clear();
 
             port.Write(message, 0, message.Length);
         }
@@ -376,7 +387,7 @@ namespace ValleTor.PCGauger.Source.Communication
             BeginSend(opCode, buffer, force);
 
             // Polls every 10 ms until the deadline. A non-matching response stays in lastResponse
-            // until a later one overwrites it.
+            // until a later one or the next send replaces it.
             DateTime span = DateTime.Now.Add(timeout);
 
             while (DateTime.Now < span)
@@ -456,13 +467,12 @@ namespace ValleTor.PCGauger.Source.Communication
         }
         /// <summary>
         /// Raised on a thread other than the UI thread. Reads in 32-byte chunks and parses after
-        /// each chunk while the driver still holds bytes.
+        /// each chunk while the driver still holds bytes; a partial frame waits in receivedData.
         /// </summary>
         private static void port_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
             try
             {
-                var receivedData = new List<byte>();
                 bool repeat;
                 do
                 {

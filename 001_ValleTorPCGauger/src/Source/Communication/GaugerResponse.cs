@@ -69,9 +69,22 @@ namespace ValleTor.PCGauger.Source.Communication
 
             // Bytes before the sync are discarded, so the frame now starts at index 0.
             data.RemoveRange(0, firstIndex);
+            if (data.Count < headerSize)
+            {
+                Trace.WriteLine("BuildResponse Error: HeaderSize");
+                return null;
+            }
             
             // The count covers header plus payload. For example, a 4-byte payload gives 12.
             var responseByteCount = BitConverter.ToUInt16(data.ToArray(), 4);
+            if (responseByteCount < headerSize)
+            {
+                // No frame is shorter than its header: the sync was noise, so the search goes on
+                // after its first byte.
+                Trace.WriteLine("BuildResponse Error: byte count " + responseByteCount);
+                data.RemoveAt(0);
+                return BuildResponse(data);
+            }
             if (responseByteCount > data.Count)
             {
                 Trace.WriteLine("BuildResponse Error: not enough bytes yet expecting " + responseByteCount);

@@ -41,6 +41,7 @@ namespace ValleTor.PCGauger.Source.GUI
             InitializeComponent();
 
             GaugerTools.ConnectionStatusChanged += GaugerTools_ConnectionStatusChanged;
+            FormClosed += FirmwareUpdate_FormClosed;
         }
 
         #endregion
@@ -121,6 +122,12 @@ namespace ValleTor.PCGauger.Source.GUI
         {
             labelStatus.Text = e.Error != null ? e.Error.Message : (string)e.Result;
             buttonUpdate.Enabled = GaugerTools.GaugerConnectionState != GaugerConnectionState.Disconnected;
+        }
+
+        private void FirmwareUpdate_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            // The static event would otherwise keep the closed window and call into it.
+            GaugerTools.ConnectionStatusChanged -= GaugerTools_ConnectionStatusChanged;
         }
 
         private void GaugerTools_ConnectionStatusChanged(object sender, ConnectionStatusChangedEventArgs e)

@@ -37,9 +37,10 @@ namespace ValleTor.PCGauger.Assemblies.CommonUI.Bases
             }
             else
             {
-                // Subscribes to a static event and never unsubscribes, so the event keeps this
-                // form alive and can still call into it after it is closed.
+                // The static event would keep this form alive and call into it after it is
+                // closed, so the form unsubscribes when it closes.
                 GaugerTools.PingResult += GaugerTools_PingResult;
+                this.FormClosed += MainFormBase_FormClosed;
             }
 
             // Polling starts on Shown rather than here, so results arrive only once the window
@@ -55,6 +56,11 @@ namespace ValleTor.PCGauger.Assemblies.CommonUI.Bases
             {
                 GaugerTools.StartPing();
             }
+        }
+
+        private void MainFormBase_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            GaugerTools.PingResult -= GaugerTools_PingResult;
         }
 
         private void GaugerTools_PingResult(object sender, PingResultEventArgs e)
