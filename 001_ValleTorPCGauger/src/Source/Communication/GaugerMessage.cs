@@ -29,7 +29,7 @@ namespace ValleTor.PCGauger.Source.Communication
         /// These 27 bytes of 0xFF are sent before every frame. They are not part of the CRC or the
         /// byte count.
         /// </summary>
-        private static readonly byte[] messagePreHandaling = {
+        private static readonly byte[] messagePrefix = {
             0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff,
             0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff, 0xff,
             0xff};
@@ -74,7 +74,7 @@ namespace ValleTor.PCGauger.Source.Communication
             // search stops there.
             if (PortName != string.Empty)
             {
-                if ((GaugerTools.CheckPortExists(PortName) ? GaugerConnectionState.Connected : GaugerConnectionState.Disconnected) == GaugerConnectionState.Connected)
+                if (GaugerTools.CheckPortExists(PortName))
                 {
                     // Forced, because the connection state may still be Disconnected while
                     // searching.
@@ -94,7 +94,7 @@ namespace ValleTor.PCGauger.Source.Communication
             foreach (string port in GaugerTools.AvailablePorts)
             {
                 PortName = port;
-                if ((GaugerTools.CheckPortExists(PortName) ? GaugerConnectionState.Connected : GaugerConnectionState.Disconnected) == GaugerConnectionState.Connected)
+                if (GaugerTools.CheckPortExists(PortName))
                 {
                     response = Send(OpCodes.BL_GET_SW_VER_CMD, null, true);
                     GaugerTools.FWVersion = response == null ? string.Empty : response.ToString();
@@ -164,7 +164,7 @@ namespace ValleTor.PCGauger.Source.Communication
             //opening the port runs in a thread,
             //so we can use the Join function with a timeout,
             //bevor we do anything with the port again
-            System.Threading.Thread openPortThread = new System.Threading.Thread(PortOpenThread);
+            Thread openPortThread = new Thread(PortOpenThread);
             openPortThread.Start();
 
             //wait for thread to finish
@@ -289,7 +289,7 @@ namespace ValleTor.PCGauger.Source.Communication
             outputData[7] = (byte)((checksum & 0xFF00) >> 8);
 
             // The prefix is inserted only after the CRC, so it stays outside the checksum.
-            outputData.InsertRange(0, messagePreHandaling);
+            outputData.InsertRange(0, messagePrefix);
 
             Trace.WriteLine("---------------------- MESSAGE ---------------------");
             Trace.WriteLine("data length: " + data.Length);
@@ -388,9 +388,9 @@ namespace ValleTor.PCGauger.Source.Communication
 
             // Polls every 10 ms until the deadline. A non-matching response stays in lastResponse
             // until a later one or the next send replaces it.
-            DateTime span = DateTime.Now.Add(timeout);
+            DateTime deadline = DateTime.Now.Add(timeout);
 
-            while (DateTime.Now < span)
+            while (DateTime.Now < deadline)
             {
                 // Mono's SerialPort never raises DataReceived on Linux, so waiting bytes are read here.
                 if (Environment.OSVersion.Platform == PlatformID.Unix && port.IsOpen && port.BytesToRead > 0)
