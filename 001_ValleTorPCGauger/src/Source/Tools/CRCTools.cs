@@ -29,19 +29,19 @@ namespace ValleTor.PCGauger.Source.Tools
 
 		public static ushort GetCrc16(byte[] buf, ushort preCRC)
 		{
-			uint uLength;
+			uint uByteIndex;
 			uint uCrc16;	//use unsigned int for space smaller than ushort
 
 			uCrc16 = preCRC;
-			for (uLength = 0; uLength < buf.Length; uLength++)
+			for (uByteIndex = 0; uByteIndex < buf.Length; uByteIndex++)
 			{
-				uCrc16 = uCrc16 ^ buf[uLength];
+				uCrc16 = uCrc16 ^ buf[uByteIndex];
 				uint uCRCIndex = uCrc16;
 
 				// The low byte of crc XOR data selects the table entry, and the remaining high
 				// byte is shifted down.
 				uCrc16 = uCrc16 >> 8;
-				uCrc16 = uCrc16 ^ crc16Table[(int)(uCRCIndex & 0xFF)];
+				uCrc16 = uCrc16 ^ crc16Table[uCRCIndex & 0xFF];
 			}
 			return (ushort)uCrc16;
 		}
